@@ -1,0 +1,75 @@
+using Ionic.Zip;
+using Newtonsoft.Json.Linq;
+using SketchmanStudio;
+using System;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.IO;
+using UsabilityStudio.Classes;
+using UsabilityStudio.Properties;
+using SketchmanStudio.ISV.PublicApi;
+
+namespace UsabilityStudio.ServiceClasses
+{
+    public class UpdateChecker
+    {
+        public static void CheckForUpdate()
+        {
+            Task.Run(() =>
+            {
+                try
+                {
+                    UpdateInfo response = UpdateApiClient.GetLatestVersionData(Resources.PublicAPI, Resources.AppCodeName, AssemblyName.GetAssemblyName(Assembly.GetExecutingAssembly().Location).Version).Result;
+                    if (response != null)
+                    {
+                        Version latestVersion = new Version(response.version);
+                        if (latestVersion > AssemblyName.GetAssemblyName(Assembly.GetExecutingAssembly().Location).Version)
+                        {
+                            string executeablePath = Path.Combine(AppPaths.CommonDataPath, UsabilityStudio.Properties.Resources.AppCodeName.Replace(":", "-") + "_" + response.version + ".exe");
+                            AppFolders.folderCleanup(AppPaths.CommonDataPath);
+                            if (File.Exists(executeablePath))
+                            {
+                                UpdateState.updel.isUpdateAvailable = true;
+                                UpdateState.updel.updateExePath = executeablePath;
+                                UpdateState.updel.updateVersion = latestVersion.ToString();
+                            }
+                            else
+                            {
+                                string updatePath = Path.Combine(AppPaths.CommonDataPath, UsabilityStudio.Properties.Resources.AppCodeName.Replace(":", "-") + "-update.zip");
+                                System.Net.WebClient updateClient = new System.Net.WebClient();
+                                updateClient.DownloadFileCompleted += delegate (object sender, System.ComponentModel.AsyncCompletedEventArgs e)
+                                {
+                                    if (e.Error != null || e.Cancelled)
+                                        return;
+                                    using (ZipFile zip = ZipFile.Read(updatePath))
+                                    {
+                                        foreach (ZipEntry z in zip)
+                                        {
+                                            string fileName = z.FileName;
+                                            z.Extract(AppPaths.CommonDataPath, ExtractExistingFileAction.OverwriteSilently);
+                                            AppFolders.renameAndMove(Path.Combine(AppPaths.CommonDataPath, fileName), executeablePath);
+                                        }
+                                    }
+                                    AppFolders.deleteFile(updatePath);
+                                    UpdateState.updel.isUpdateAvailable = true;
+                                    UpdateState.updel.updateExePath = executeablePath;
+                                    UpdateState.updel.updateVersion = latestVersion.ToString();
+                                };
+                                updateClient.DownloadFileAsync(new Uri(response.downloadUrl), updatePath);
+                            }
+                        }
+                        else
+                        {
+                            string[] installerFiles = Directory.GetFiles(AppPaths.CommonDataPath, UsabilityStudio.Properties.Resources.AppCodeName.Replace(":", "-") + "*.exe");
+                            foreach (string installer in installerFiles)
+                            {
+                                AppFolders.deleteFile(installer);
+                            }
+                        }
+                    }
+                }
+                catch { }
+            });
+        }
+    }
+}
