@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Newtonsoft.Json;
 
-using RenneVan;
+using SketchmanStudio;
 
 namespace TaskController.Data_Classes
 {
@@ -24,14 +24,14 @@ namespace TaskController.Data_Classes
 
         public void save()
         {
-            File.WriteAllText(PathHelper.l4537cde0660a8581551f13e62fd96eac(StringDecoder.__ds("M9zx1AhvHh/aqy0pyo+uw/K/JURapFTw")) + @"tc.dat", JsonConvert.SerializeObject(this));
+            File.WriteAllText(AppFolders.GetDataPath(StringTable.__ds("M9zx1AhvHh/aqy0pyo+uw/K/JURapFTw")) + @"tc.dat", JsonConvert.SerializeObject(this));
         }
 
         public void load()
         {
             try
             {
-                string jsonPath = PathHelper.l4537cde0660a8581551f13e62fd96eac(StringDecoder.__ds("M9zx1AhvHh/aqy0pyo+uw/K/JURapFTw")) + @"tc.dat";
+                string jsonPath = AppFolders.GetDataPath(StringTable.__ds("M9zx1AhvHh/aqy0pyo+uw/K/JURapFTw")) + @"tc.dat";
                 if (File.Exists(jsonPath))
                 {
                     // A file without this field keeps the constructor's 14, and any failure leaves

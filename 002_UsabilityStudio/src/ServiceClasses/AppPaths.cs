@@ -44,9 +44,9 @@ namespace UsabilityStudio.ServiceClasses
             // Any failure is ignored, so code using these folders must cope with one being absent.
             try
             {
-                SketchmanStudio.AppFolders.EnsureFolder(CommonDataPath);
-                SketchmanStudio.AppFolders.EnsureFolder(UserDataPath);
-                SketchmanStudio.AppFolders.EnsureFolder(CachePath);
+                SketchmanStudio.AppFolders.EnsureDirectory(CommonDataPath);
+                SketchmanStudio.AppFolders.EnsureDirectory(UserDataPath);
+                SketchmanStudio.AppFolders.EnsureDirectory(CachePath);
             }
             catch
             {

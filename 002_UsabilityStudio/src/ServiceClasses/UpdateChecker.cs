@@ -50,7 +50,7 @@ namespace UsabilityStudio.ServiceClasses
                                             AppFolders.renameAndMove(Path.Combine(AppPaths.CommonDataPath, fileName), executeablePath);
                                         }
                                     }
-                                    AppFolders.deleteFile(updatePath);
+                                    AppFolders.DeleteFile(updatePath);
                                     UpdateState.updel.isUpdateAvailable = true;
                                     UpdateState.updel.updateExePath = executeablePath;
                                     UpdateState.updel.updateVersion = latestVersion.ToString();
@@ -63,7 +63,7 @@ namespace UsabilityStudio.ServiceClasses
                             string[] installerFiles = Directory.GetFiles(AppPaths.CommonDataPath, UsabilityStudio.Properties.Resources.AppCodeName.Replace(":", "-") + "*.exe");
                             foreach (string installer in installerFiles)
                             {
-                                AppFolders.deleteFile(installer);
+                                AppFolders.DeleteFile(installer);
                             }
                         }
                     }

@@ -40,9 +40,9 @@ namespace UsabilityStudio.Windows
             fullVersion.Text = SketchmanStudio.StringTable.__ds("gY6jVc059aE=") + version.ToString();
             // The Deactivate button is shown only while a license is active, so there is always a
             // license to deactivate when it is clicked.
-            if (SketchmanStudio.ISV.LicenseManager.Instance().IsActivated)
+            if (SketchmanStudio.ISV.LicenseManager.GetInstance().IsLicensed)
             {
-                LicenseLabel.Content = SketchmanStudio.ISV.LicenseManager.Instance().User.license.key.code;
+                LicenseLabel.Content = SketchmanStudio.ISV.LicenseManager.GetInstance().licenseData.license.key.code;
                 buttonDeactivate.Visibility = Visibility.Visible;
             }
             else
@@ -64,14 +64,14 @@ namespace UsabilityStudio.Windows
                 // Nothing is deactivated unless the user answers Yes.
                 if (MessageBox.Show(Properties.Resources.Question_DeactivateLicense, Properties.Resources.AppName, MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.Yes) == MessageBoxResult.Yes)
                 {
-                    bool? deactivated = SketchmanStudio.ISV.LicenseManager.DeactivateMachine(SketchmanStudio.ISV.LicenseManager.Instance().GetLicenseFilePath(), SketchmanStudio.ISV.LicenseManager.Instance().User.license).Result;
+                    bool? deactivated = SketchmanStudio.ISV.LicenseManager.Deactivate(SketchmanStudio.ISV.LicenseManager.GetInstance().GetLicenseFilePath(), SketchmanStudio.ISV.LicenseManager.GetInstance().licenseData.license).Result;
                     // Only an explicit true changes the window; false or null leaves the license
                     // code and the Deactivate button as they were.
                     if (deactivated.HasValue && deactivated.Value)
                     {
                         LicenseLabel.Content = Properties.Resources.TextUnregisteredVersion;
                         buttonDeactivate.Visibility = Visibility.Collapsed;
-                        SketchmanStudio.ISV.LicenseManager.Instance().RemoveExtensionClass();
+                        SketchmanStudio.ISV.LicenseManager.GetInstance().removeLicense();
                         UpdateState.ProcessHandles.OnActivation();
                     }
                 }

@@ -26,7 +26,7 @@ namespace UsabilityStudio.Windows {
         }
         private void OrderButton_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(UsabilityStudio.Properties.Resources.OrderUrl);
+            Process.Start(UsabilityStudio.Properties.Resources.UrlOrder);
         }
         private void LicenseButton_Click(object sender, RoutedEventArgs e)
         {

@@ -1,6 +1,6 @@
 namespace UsabilityStudio.Windows
 {
-    using CyronoStudio.ISV;
+    using SketchmanStudio.ISV;
     using System.Collections.Generic;
     using System.Windows;
     using System.Windows.Controls;

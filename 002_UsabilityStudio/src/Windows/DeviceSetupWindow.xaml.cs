@@ -71,12 +71,12 @@ namespace UsabilityStudio.Windows
                 PrimaryVideoComboBox.Items.Add(li.Name);
             int _ln;
             // A stored device that is unset or no longer present falls back to the first entry.
-            _ln=PrimaryVideoComboBox.Items.IndexOf(CurrentApp.Settings.PrimaryVideoDevice);
+            _ln=PrimaryVideoComboBox.Items.IndexOf(CurrentApp.settings.PrimaryVideoDevice);
             if(-1==_ln) PrimaryVideoComboBox.SelectedIndex=0;
             else PrimaryVideoComboBox.SelectedIndex=_ln;
             foreach(var li in DsDevice.GetDevicesOfCat(FilterCategory.VideoInputDevice))
                 SecondaryVideoComboBox.Items.Add(li.Name);
-            _ln=SecondaryVideoComboBox.Items.IndexOf(CurrentApp.Settings.SecondaryVideoDevice);
+            _ln=SecondaryVideoComboBox.Items.IndexOf(CurrentApp.settings.SecondaryVideoDevice);
             if(-1==_ln) SecondaryVideoComboBox.SelectedIndex=0;
             else SecondaryVideoComboBox.SelectedIndex=_ln;
 
@@ -85,14 +85,14 @@ namespace UsabilityStudio.Windows
             // The string-table entry is appended after the devices, so index 0, the fallback, is
             // still the first device when one exists.
             PrimaryAudioComboBox.Items.Add(SketchmanStudio.StringTable.__ds("r5qtjguSWgc="));
-            _ln=PrimaryAudioComboBox.Items.IndexOf(CurrentApp.Settings.PrimaryAudioDevice);
+            _ln=PrimaryAudioComboBox.Items.IndexOf(CurrentApp.settings.PrimaryAudioDevice);
             if(-1==_ln) PrimaryAudioComboBox.SelectedIndex=0;
             else PrimaryAudioComboBox.SelectedIndex=_ln;
 
             foreach(var li in DsDevice.GetDevicesOfCat(FilterCategory.AudioInputDevice))
                 SecondaryAudioComboBox.Items.Add(li.Name);
             SecondaryAudioComboBox.Items.Add(SketchmanStudio.StringTable.__ds("r5qtjguSWgc="));
-            _ln=SecondaryAudioComboBox.Items.IndexOf(CurrentApp.Settings.SecondaryAudioDevice);
+            _ln=SecondaryAudioComboBox.Items.IndexOf(CurrentApp.settings.SecondaryAudioDevice);
             if(-1==_ln) SecondaryAudioComboBox.SelectedIndex=0;
             else SecondaryAudioComboBox.SelectedIndex=_ln;
 
@@ -106,7 +106,7 @@ namespace UsabilityStudio.Windows
                             .Count())
                     VideoCompressorComboBox.Items.Add(device.Name);
                         
-            _ln=VideoCompressorComboBox.Items.IndexOf(CurrentApp.Settings.VideoCompressor);
+            _ln=VideoCompressorComboBox.Items.IndexOf(CurrentApp.settings.VideoCompressor);
             if(-1==_ln) VideoCompressorComboBox.SelectedIndex=0;
             else VideoCompressorComboBox.SelectedIndex=_ln;
             UpdateSaveButton();

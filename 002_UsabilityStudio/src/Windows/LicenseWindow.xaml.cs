@@ -1,6 +1,6 @@
 namespace UsabilityStudio.Windows
 {
-    using CyronoStudio.ISV;
+    using SketchmanStudio.ISV;
     using System;
     using System.Reflection;
     using System.Windows;
@@ -8,7 +8,7 @@ namespace UsabilityStudio.Windows
     using System.Windows.Controls;
     using System.Windows.Media.Effects;
     using System.Text.RegularExpressions;
-    using CyronoStudio;
+    using SketchmanStudio;
 
 
     public partial class LicenseWindow : Window
@@ -130,11 +130,11 @@ namespace UsabilityStudio.Windows
                     licensedTo = LicenseManager.GetInstance().licenseData.license.customer.name + " (" + LicenseManager.GetInstance().licenseData.license.customer.email + ")";
                     // The licence type is compared with two stored constants; any other type
                     // leaves expirationDate as it was.
-                    if (StringTable.DecryptString("0QcGdqSKGA3yvyVEWqRU8A==") == LicenseManager.GetInstance().licenseData.license.licenseType)
+                    if (StringTable.__ds("0QcGdqSKGA3yvyVEWqRU8A==") == LicenseManager.GetInstance().licenseData.license.licenseType)
                     {
                         expirationDate = Properties.Resources.Text_ExpirationDateLifetime;
                     }
-                    else if (StringTable.DecryptString("o3BOV3byI+Y3VEeWmFcw8A==") == LicenseManager.GetInstance().licenseData.license.licenseType)
+                    else if (StringTable.__ds("o3BOV3byI+Y3VEeWmFcw8A==") == LicenseManager.GetInstance().licenseData.license.licenseType)
                     {
                         // expirationTime is in Unix milliseconds. It is shown as a local long date
                         // in the current culture.
