@@ -250,8 +250,8 @@ namespace UsabilityStudio.Windows
                 SaveButton.IsEnabled=false;
                 return;
             }
-            // Two equal audio choices block saving unless both are null.
-            if(_ls3==_ls4 && null!=_ls3)
+            // Two equal audio choices block saving unless both are "None".
+            if(_ls3==_ls4 && (!"None".Equals(_ls4)))
             {
                 SaveButton.IsEnabled=false;
                 return;
