@@ -1,0 +1,87 @@
+using System.Diagnostics;
+using System.Reflection;
+using Ionic.Zip;
+using SketchmanStudio.ISV.PublicApi;
+using UsabilityStudio.Classes;
+using UsabilityStudio.Properties;
+using UsabilityStudio.ServiceClasses;
+using Xunit;
+
+/// <summary>
+/// The update check as the program starts it, against the update-server stand-in at PublicAPI.
+/// </summary>
+public class UpdateCheckTests : IDisposable
+{
+    private readonly string work = Path.Combine(TestFolders.Root, "update-" + Guid.NewGuid().ToString("N"));
+    private readonly bool commonFolderWasThere = Directory.Exists(AppPaths.CommonDataPath);
+    private readonly List<string> written = new List<string>();
+    private static readonly string installerPrefix = Resources.AppCodeName.Replace(":", "-");
+
+    public UpdateCheckTests()
+    {
+        Directory.CreateDirectory(work);
+        Directory.CreateDirectory(AppPaths.CommonDataPath);
+        UpdateState.updel.isUpdateAvailable = false;
+        UpdateState.updel.updateExePath = UpdateState.updel.updateVersion = null;
+    }
+
+    public void Dispose()
+    {
+        foreach (string file in written) File.Delete(file);
+        if (!commonFolderWasThere) Directory.Delete(AppPaths.CommonDataPath, true);
+    }
+
+    private UpdateServer StartServer(string version)
+    {
+        string zipPath = Path.Combine(work, "update.zip");
+        using (ZipFile zip = new ZipFile())
+        {
+            zip.AddEntry("setup.exe", "installer " + version);
+            zip.Save(zipPath);
+        }
+        UpdateServer server = new UpdateServer(Resources.PublicAPI, version, zipPath);
+        server.Start();
+        return server;
+    }
+
+    private static void WaitFor(Func<bool> done)
+    {
+        Stopwatch watch = Stopwatch.StartNew();
+        while (!done() && watch.Elapsed < TimeSpan.FromSeconds(20)) Thread.Sleep(50);
+    }
+
+    [Fact]
+    public void NewerVersionIsDownloadedAndOffered()
+    {
+        string installer = Path.Combine(AppPaths.CommonDataPath, installerPrefix + "_99.0.0.0.exe");
+        written.Add(installer);
+        using (StartServer("99.0.0.0"))
+        {
+            UpdateChecker.CheckForUpdate();
+            WaitFor(() => UpdateState.updel.isUpdateAvailable);
+        }
+
+        Assert.True(UpdateState.updel.isUpdateAvailable);
+        Assert.Equal(installer, UpdateState.updel.updateExePath);
+        Assert.Equal("99.0.0.0", UpdateState.updel.updateVersion);
+        Assert.Equal("installer 99.0.0.0", File.ReadAllText(installer));
+        Assert.False(File.Exists(Path.Combine(AppPaths.CommonDataPath, installerPrefix + "-update.zip")));
+    }
+
+    [Fact]
+    public void SameVersionDeletesOldInstallersAndOffersNothing()
+    {
+        string oldInstaller = Path.Combine(AppPaths.CommonDataPath, installerPrefix + "_0.9.0.0.exe");
+        File.WriteAllText(oldInstaller, "old");
+        written.Add(oldInstaller);
+        string current = AssemblyName.GetAssemblyName(typeof(UpdateChecker).Assembly.Location).Version.ToString();
+        using (StartServer(current))
+        {
+            UpdateChecker.CheckForUpdate();
+            WaitFor(() => !File.Exists(oldInstaller));
+        }
+
+        Assert.False(File.Exists(oldInstaller));
+        Assert.False(UpdateState.updel.isUpdateAvailable);
+    }
+}
