@@ -10,6 +10,7 @@ using Xunit;
 /// <summary>
 /// The update check as the program starts it, against the update-server stand-in at PublicAPI.
 /// </summary>
+[Collection("CommonDataPath")]
 public class UpdateCheckTests : IDisposable
 {
     private readonly string work = Path.Combine(TestFolders.Root, "update-" + Guid.NewGuid().ToString("N"));
