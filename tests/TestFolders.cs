@@ -12,6 +12,6 @@ internal static class TestFolders
     {
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "config"));
         Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
-        AppDomain.CurrentDomain.ProcessExit += (sender, e) => Directory.Delete(Root, true);
+        AppDomain.CurrentDomain.ProcessExit += (sender, e) => { if (Directory.Exists(Root)) Directory.Delete(Root, true); };
     }
 }
