@@ -9,27 +9,26 @@ namespace UsabilityStudio.ServiceClasses
     /// </summary>
     public class VideoCapturePipeline
     {
-        public string DeviceName { get; private set; }
-        public IntPtr OwnerHandle { get; private set; }
-        public bool IsRunning => DeviceName != null;
+        private string deviceName;
+        private IntPtr ownerHandle;
 
         /// <summary>
         /// Releases the running preview and starts one of the named camera in the window; throws
         /// when no such camera is present.
         /// </summary>
-        public void StartPreview(string deviceName, IntPtr ownerHandle)
+        public void StartPreview(string name, IntPtr handle)
         {
             ReleaseGraph();
-            DsDevice device = DsDevice.GetDevicesOfCat(FilterCategory.VideoInputDevice).FirstOrDefault(x => x.Name == deviceName);
-            if (device == null) throw new InvalidOperationException("The camera '" + deviceName + "' is not present.");
-            DeviceName = device.Name;
-            OwnerHandle = ownerHandle;
+            DsDevice device = DsDevice.GetDevicesOfCat(FilterCategory.VideoInputDevice).FirstOrDefault(x => x.Name == name);
+            if (device == null) throw new InvalidOperationException("The camera '" + name + "' is not present.");
+            deviceName = device.Name;
+            ownerHandle = handle;
         }
 
         public void ReleaseGraph()
         {
-            DeviceName = null;
-            OwnerHandle = IntPtr.Zero;
+            deviceName = null;
+            ownerHandle = IntPtr.Zero;
         }
     }
 }
