@@ -18,11 +18,11 @@ namespace SketchmanStudio.ISV
         }
 
         /// <summary>
-        /// The licence the server granted; null while unlicensed.
+        /// The licence the server granted; while unlicensed an empty one whose license is null.
         /// </summary>
-        public LicenseData licenseData { get; private set; }
+        public LicenseData licenseData { get; private set; } = new LicenseData();
 
-        public bool IsLicensed => licenseData != null;
+        public bool IsLicensed => licenseData.license != null;
 
         /// <summary>
         /// Asks the licence server to activate the key on this machine: it refuses.
@@ -50,7 +50,7 @@ namespace SketchmanStudio.ISV
 
         public string getLicenseKey()
         {
-            return licenseData?.license?.key?.code;
+            return licenseData.license?.key?.code;
         }
 
         public string GetLicenseFilePath()
@@ -61,7 +61,7 @@ namespace SketchmanStudio.ISV
         public void removeLicense()
         {
             AppFolders.DeleteFile(GetLicenseFilePath());
-            licenseData = null;
+            licenseData = new LicenseData();
         }
     }
 
