@@ -1,3 +1,7 @@
+// Stand-in for the camera preview of the device-setup window: the DirectShow preview graph of a
+// camera drawn into the window handle (a device and a renderer, which these machines lack). Here it
+// throws when the camera is not in the device list, and otherwise only keeps the choice; it draws
+// nothing.
 using System;
 using System.Linq;
 using WPFMediaKit.DirectShow.Interop;
@@ -5,7 +9,7 @@ using WPFMediaKit.DirectShow.Interop;
 namespace UsabilityStudio.ServiceClasses
 {
     /// <summary>
-    /// The preview of one camera in a window. The camera comes from the DirectShow device list.
+    /// The camera chosen for a window's preview. The camera comes from the DirectShow device list.
     /// </summary>
     public class VideoCapturePipeline
     {
@@ -13,8 +17,8 @@ namespace UsabilityStudio.ServiceClasses
         private IntPtr ownerHandle;
 
         /// <summary>
-        /// Releases the running preview and starts one of the named camera in the window; throws
-        /// when no such camera is present.
+        /// Drops the previous choice and keeps the named camera and the window handle; throws when no
+        /// such camera is present.
         /// </summary>
         public void StartPreview(string name, IntPtr handle)
         {
