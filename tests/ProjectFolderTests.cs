@@ -73,6 +73,21 @@ public class ProjectFolderTests : IDisposable
     }
 
     [Fact]
+    public void MoveSessionKeepsTheSourceFolderWhenItHoldsAnotherFile()
+    {
+        var (source, target, session) = TwoProjectsAndASession();
+        // Inside the folder on any system: here the joined name is one folder name, not a path.
+        string notes = Path.Combine(SessionFolder(source, session), "notes.txt");
+        File.WriteAllText(notes, "kept");
+
+        Assert.True(ProjectRepository.MoveSession(settings, source, target, session));
+
+        foreach (string name in media) Assert.True(File.Exists(SessionFolder(target, session) + StringTable.__ds(name)));
+        Assert.Same(session, Assert.Single(target.sessions));
+        Assert.Equal("kept", File.ReadAllText(notes));
+    }
+
+    [Fact]
     public void MoveSessionStopsBeforeTheListsWhenTheTargetHoldsAFile()
     {
         var (source, target, session) = TwoProjectsAndASession();

@@ -70,6 +70,27 @@ public class UpdateCheckTests : IDisposable
     }
 
     [Fact]
+    public void CorruptArchiveIsNotOfferedAndDoesNotEndTheProcess()
+    {
+        string zipPath = Path.Combine(work, "broken.zip");
+        File.WriteAllText(zipPath, "not a zip");
+        string download = Path.Combine(AppPaths.CommonDataPath, installerPrefix + "-update.zip");
+        written.Add(download);
+        using (UpdateServer server = new UpdateServer(Resources.PublicAPI, "99.0.0.0", zipPath))
+        {
+            server.Start();
+            UpdateChecker.CheckForUpdate();
+            WaitFor(() => File.Exists(download));
+            // The completion handler runs right after the download; without its own catch the
+            // failed read of the archive ends the process here.
+            Thread.Sleep(1000);
+        }
+
+        Assert.False(UpdateState.updel.isUpdateAvailable);
+        Assert.False(File.Exists(Path.Combine(AppPaths.CommonDataPath, installerPrefix + "_99.0.0.0.exe")));
+    }
+
+    [Fact]
     public void SameVersionDeletesOldInstallersAndOffersNothing()
     {
         string oldInstaller = Path.Combine(AppPaths.CommonDataPath, installerPrefix + "_0.9.0.0.exe");

@@ -460,17 +460,17 @@ IntPtr pavi
         }
 
         /// <summary>
-        /// Reads the bit depth from the enum name: the two characters after "Format".
-        /// Format24bppRgb gives 24 and Format32bppArgb gives 32; names not starting with "Format"
-        /// give -1.
+        /// Reads the bit depth from the enum name: the digits after "Format".
+        /// Format24bppRgb gives 24, Format32bppArgb 32 and Format8bppIndexed 8; names not starting
+        /// with "Format" give -1.
         /// </summary>
         private int convertPixelFormatToBitCount(System.Drawing.Imaging.PixelFormat pixelFormat)
         {
             string pf = pixelFormat.ToString();
 
-            if ("Format" != pf.Substring(0, 6))
+            if (!pf.StartsWith("Format"))
                 return -1;
-            pf = pf.Substring(6, 2);
+            pf = pf.Substring(6, 2).TrimEnd('b');
             return short.Parse(pf);
         }
 
@@ -520,6 +520,7 @@ IntPtr pavi
                 }
                 catch (Exception) //if the frame is malformed.
                 {
+                    res = -1;
                 }
                 frame.UnlockBits(bitmapData);
                 // WriteFrame disposes the bitmap it was given, or its repaired copy, so the caller
@@ -773,8 +774,13 @@ IntPtr pavi
                 g.Dispose();
                 b.Dispose();
                 c.Save(sFileAvi + "-" + i.ToString() + ".png", System.Drawing.Imaging.ImageFormat.Png);
+                c.Dispose();
                 bw.Close();
             }
+            AVIStreamGetFrameClose(pgf);
+            AVIStreamRelease(aviStream);
+            AVIFileRelease(FileHandle);
+            FileHandle = 0;
             AVIFileExit();	// Close engine
             return (lastframe);
         }
@@ -924,6 +930,10 @@ IntPtr pavi
             data.FormatHeader.biYPelsPerMeter = 0;
             data.FormatHeader.biSizeImage = ((((data.FormatHeader.biWidth * 3) + 3) & 0xFFFC) * data.FormatHeader.biHeight);
             data.FrameHandle = AVIStreamGetFrameOpen(videoStream, ref data.FormatHeader);
+            // The request above leaves the frame size to the decoder. The pink placeholder of
+            // extractFrame takes its size from this header, so it gets the stream's frame size.
+            data.FormatHeader.biWidth = (int)(streaminfo.rcFrame.right - streaminfo.rcFrame.left);
+            data.FormatHeader.biHeight = (int)(streaminfo.rcFrame.bottom - streaminfo.rcFrame.top);
 			data.isReady = true;
 			return data;
         }
@@ -949,6 +959,9 @@ IntPtr pavi
                 return bitmap;
             }
             int fp = AVIStreamGetFrame(data.FrameHandle, frameNumber);
+            // A frame the decoder cannot give comes back as 0 and gets the placeholder too.
+            if (0 == fp)
+                return extractFrame(data.FirstFrame - 1, data);
 
             data.FormatHeader = (BITMAPINFOHEADER)Marshal.PtrToStructure(new IntPtr(fp), data.FormatHeader.GetType());
             // Pointer at data
@@ -1024,6 +1037,7 @@ IntPtr pavi
 				try
 				{
 					b.Save(AppPaths.CombineCommonPath("~tmp.png"), System.Drawing.Imaging.ImageFormat.Png);
+					b.Dispose();
 					var encoder = new System.Windows.Media.Imaging.PngBitmapEncoder();
 					encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(new Uri(AppPaths.CombineCommonPath("~tmp.png"))));
 					using(var memoryStream = new System.IO.MemoryStream())
@@ -1044,6 +1058,7 @@ IntPtr pavi
 				catch(Exception)
 				{}
 			}
+            b.Dispose();
             bw.Close();
 			// c is still null only when both attempts failed.
 			if(c == null)
@@ -1112,6 +1127,7 @@ IntPtr pavi
 
             // psi and fmt from the source stream are reused, so the new stream has the same rate
             // and sample format.
+            AVIStreamRelease(p);
             res = AVIFileCreateStream(pAviFile, out p, ref psi);
 
             res = AVIStreamSetFormat(p, 0, ref fmt, Marshal.SizeOf(fmt));
@@ -1121,6 +1137,7 @@ IntPtr pavi
 
             AVIStreamRelease(p);
             Marshal.FreeHGlobal(buffer);
+            AVIFileRelease(pAviFile);
 
             AVIFileExit();	// Close engine
         }

@@ -663,10 +663,9 @@ namespace UsabilityStudio
             targetProject.sessions.Add(Test);
             sourceProject.sessions.Remove(Test);
 
-            // Directory.Delete without the recursive flag throws IOException if any file other
-            // than the five moved above is left in the source folder. By then both projects'
-            // session lists have already been changed.
-            Directory.Delete(sourceFolder);
+            // The source folder is removed only once it is empty; any file other than the five
+            // moved above stays in it.
+            if (!Directory.EnumerateFileSystemEntries(sourceFolder).Any()) Directory.Delete(sourceFolder);
             return true;
         }
         public static USSession CreateSession(CodecSettings usabilityStudioSettings, USProject project, int sessionId, string sessionName, string sessionDescription)

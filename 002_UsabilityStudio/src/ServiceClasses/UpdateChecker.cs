@@ -39,21 +39,28 @@ namespace UsabilityStudio.ServiceClasses
                                 System.Net.WebClient updateClient = new System.Net.WebClient();
                                 updateClient.DownloadFileCompleted += delegate (object sender, System.ComponentModel.AsyncCompletedEventArgs e)
                                 {
+                                    updateClient.Dispose();
                                     if (e.Error != null || e.Cancelled)
                                         return;
-                                    using (ZipFile zip = ZipFile.Read(updatePath))
+                                    // This runs later on a thread of its own, outside the outer try,
+                                    // so a corrupt archive is caught here.
+                                    try
                                     {
-                                        foreach (ZipEntry z in zip)
+                                        using (ZipFile zip = ZipFile.Read(updatePath))
                                         {
-                                            string fileName = z.FileName;
-                                            z.Extract(AppPaths.CommonDataPath, ExtractExistingFileAction.OverwriteSilently);
-                                            AppFolders.renameAndMove(Path.Combine(AppPaths.CommonDataPath, fileName), executeablePath);
+                                            foreach (ZipEntry z in zip)
+                                            {
+                                                string fileName = z.FileName;
+                                                z.Extract(AppPaths.CommonDataPath, ExtractExistingFileAction.OverwriteSilently);
+                                                AppFolders.renameAndMove(Path.Combine(AppPaths.CommonDataPath, fileName), executeablePath);
+                                            }
                                         }
+                                        AppFolders.DeleteFile(updatePath);
+                                        UpdateState.updel.isUpdateAvailable = true;
+                                        UpdateState.updel.updateExePath = executeablePath;
+                                        UpdateState.updel.updateVersion = latestVersion.ToString();
                                     }
-                                    AppFolders.DeleteFile(updatePath);
-                                    UpdateState.updel.isUpdateAvailable = true;
-                                    UpdateState.updel.updateExePath = executeablePath;
-                                    UpdateState.updel.updateVersion = latestVersion.ToString();
+                                    catch { }
                                 };
                                 updateClient.DownloadFileAsync(new Uri(response.downloadUrl), updatePath);
                             }

@@ -36,7 +36,7 @@ namespace UsabilityStudio.Windows
         #region INTERNAL Members✹
         /// <summary>
         /// One preview graph per camera. Both are released before the choices go to the session
-        /// editor.
+        /// editor, and when the window closes.
         /// </summary>
         private VideoCapturePipeline primaryPipeline = new VideoCapturePipeline();
         private VideoCapturePipeline secondaryPipeline = new VideoCapturePipeline();
@@ -160,6 +160,12 @@ namespace UsabilityStudio.Windows
         private void CancelButton_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
+        }
+
+        private void Window_Closed(object sender, EventArgs e)
+        {
+            primaryPipeline.ReleaseGraph();
+            secondaryPipeline.ReleaseGraph();
         }
 
         private void PrimaryVideoComboBox_SelectionChanged(object sender,SelectionChangedEventArgs e)

@@ -42,9 +42,11 @@ namespace UsabilityStudio.Windows {
                 dataToTransfer.TargetFolder = ProjectRepository.SessionFolderPath(TargetSession);
                 dataToTransfer.SourceFolder = ProjectRepository.SessionFolderPath(SourceSession);
                 // The target folder and its subfolder must exist before the worker opens
-                // destination files there, because resultFile only swaps the folder prefix.
+                // destination files there, because resultFile only swaps the folder prefix. The
+                // source subfolder must exist before its files are listed below.
                 EnsureDirectory(dataToTransfer.TargetFolder);
                 EnsureDirectory(dataToTransfer.TargetFolder + StringTable.__ds("5MwfJZVLxpQ="));
+                EnsureDirectory(dataToTransfer.SourceFolder + StringTable.__ds("5MwfJZVLxpQ="));
 
                 // Only top-level files and the one subfolder's files are listed; their sizes are
                 // summed before copying so the percentage has a fixed denominator.
@@ -146,6 +148,7 @@ namespace UsabilityStudio.Windows {
         }
 
         private void FinishWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            if (e.Error != null) MessageBox.Show(e.Error.Message, Properties.Resources.AppName);
             this.Close();
         }
 
@@ -158,6 +161,7 @@ namespace UsabilityStudio.Windows {
                 // Clears any earlier preview at resultPath before the PNG is written.
                 DeleteFile(resultPath);
                 frame.Save(resultPath, ImageFormat.Png);
+                frame.Dispose();
                 extracting.closeFile();
                 extracting = null;
             }
@@ -173,7 +177,7 @@ namespace UsabilityStudio.Windows {
             foreach (String dataFile in data.Files) {
                 using (FileStream sourceStream = new FileStream(dataFile, FileMode.Open, FileAccess.Read, FileShare.Read)) {
                     String resultFile = dataFile.Replace(data.SourceFolder, data.TargetFolder);
-                    using (FileStream destStream = new FileStream(resultFile, FileMode.OpenOrCreate)) {
+                    using (FileStream destStream = new FileStream(resultFile, FileMode.Create)) {
                         int length = sourceStream.Read(buffer, 0, 10 * 1000 * 1000);
                         while (0 < length) {
                             destStream.Write(buffer, 0, length);
@@ -199,10 +203,12 @@ namespace UsabilityStudio.Windows {
         }
 
         /// <summary>
-        /// The window closes when the worker ends, whether or not the copy failed, since e.Error is
-        /// not read.
+        /// The window closes when the worker ends. A failed copy is shown and, while the window is
+        /// still open as a dialog, gives a false DialogResult.
         /// </summary>
         private void CopyWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            if (e.Error != null) MessageBox.Show(e.Error.Message, Properties.Resources.AppName);
+            if (IsVisible) this.DialogResult = e.Error == null;
             this.Close();
         }
     }

@@ -64,7 +64,8 @@ namespace UsabilityStudio.Windows
         }
 
         /// <summary>
-        /// Copies the selected session's files into a new session of the same project.
+        /// Copies the selected session's files into a new session of the same project; a failed
+        /// copy saves no session.
         /// </summary>
         private void CopySessionButton_Click(object sender, RoutedEventArgs e)
         {
@@ -83,7 +84,7 @@ namespace UsabilityStudio.Windows
             export.Owner = this;
             export.SourceSession = session;
             export.TargetSession = copy;
-            export.ShowDialog();
+            if (export.ShowDialog() != true) return;
             SessionService.SaveSession(copy);
             UpdateState.ProcessHandles.allProjects = ProjectRepository.LoadProjects();
             ShowSessions();

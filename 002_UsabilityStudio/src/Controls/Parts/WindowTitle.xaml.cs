@@ -56,13 +56,14 @@ namespace UsabilityStudio.Controls.Parts
             set { SetValue(SysButtonsWindowStateProperty, value); }
         }
         /// <summary>
-        /// Unlike the others, state changes are forwarded at once, so the Maximize/Restore swap
-        /// follows this property.
+        /// Unlike the others, state changes after Loaded are forwarded at once, so the
+        /// Maximize/Restore swap follows this property. A state set earlier is forwarded by Loaded,
+        /// once Window is set.
         /// </summary>
         private static void WindowStateChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             WindowTitle current = sender as WindowTitle;
-            current.SystemButtons.windowState = (WindowState)e.NewValue;
+            if (current.IsLoaded) current.SystemButtons.windowState = (WindowState)e.NewValue;
         }
 
         public WindowTitle()
