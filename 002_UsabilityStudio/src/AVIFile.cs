@@ -779,9 +779,7 @@ IntPtr pavi
             }
             AVIStreamGetFrameClose(pgf);
             AVIStreamRelease(aviStream);
-            AVIFileRelease(FileHandle);
-            FileHandle = 0;
-            AVIFileExit();	// Close engine
+            closeFile();	// Releases the file and closes the engine
             return (lastframe);
         }
 
