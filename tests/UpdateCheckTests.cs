@@ -22,8 +22,8 @@ public class UpdateCheckTests : IDisposable
     {
         Directory.CreateDirectory(work);
         Directory.CreateDirectory(AppPaths.CommonDataPath);
-        UpdateState.updel.isUpdateAvailable = false;
-        UpdateState.updel.updateExePath = UpdateState.updel.updateVersion = null;
+        UpdateState.DownloadedUpdate.isUpdateAvailable = false;
+        UpdateState.DownloadedUpdate.updateExePath = UpdateState.DownloadedUpdate.updateVersion = null;
     }
 
     public void Dispose()
@@ -59,12 +59,12 @@ public class UpdateCheckTests : IDisposable
         using (StartServer("99.0.0.0"))
         {
             UpdateChecker.CheckForUpdate();
-            WaitFor(() => UpdateState.updel.isUpdateAvailable);
+            WaitFor(() => UpdateState.DownloadedUpdate.isUpdateAvailable);
         }
 
-        Assert.True(UpdateState.updel.isUpdateAvailable);
-        Assert.Equal(installer, UpdateState.updel.updateExePath);
-        Assert.Equal("99.0.0.0", UpdateState.updel.updateVersion);
+        Assert.True(UpdateState.DownloadedUpdate.isUpdateAvailable);
+        Assert.Equal(installer, UpdateState.DownloadedUpdate.updateExePath);
+        Assert.Equal("99.0.0.0", UpdateState.DownloadedUpdate.updateVersion);
         Assert.Equal("installer 99.0.0.0", File.ReadAllText(installer));
         Assert.False(File.Exists(Path.Combine(AppPaths.CommonDataPath, installerPrefix + "-update.zip")));
     }
@@ -86,7 +86,7 @@ public class UpdateCheckTests : IDisposable
             Thread.Sleep(1000);
         }
 
-        Assert.False(UpdateState.updel.isUpdateAvailable);
+        Assert.False(UpdateState.DownloadedUpdate.isUpdateAvailable);
         Assert.False(File.Exists(Path.Combine(AppPaths.CommonDataPath, installerPrefix + "_99.0.0.0.exe")));
     }
 
@@ -104,6 +104,6 @@ public class UpdateCheckTests : IDisposable
         }
 
         Assert.False(File.Exists(oldInstaller));
-        Assert.False(UpdateState.updel.isUpdateAvailable);
+        Assert.False(UpdateState.DownloadedUpdate.isUpdateAvailable);
     }
 }

@@ -12,7 +12,7 @@ namespace UsabilityStudio.Classes
         /// <summary>
         /// The update that UpdateChecker found and downloaded.
         /// </summary>
-        public static class updel
+        public static class DownloadedUpdate
         {
             public static bool isUpdateAvailable;
             public static string updateExePath;

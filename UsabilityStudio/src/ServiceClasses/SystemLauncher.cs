@@ -42,7 +42,7 @@ namespace UsabilityStudio.ServiceClasses
             about.Owner = System.Windows.Application.Current.MainWindow;
             about.ShowDialog();
 
-            Classes.UpdateState.updel.checkInstallerExists();
+            Classes.UpdateState.DownloadedUpdate.checkInstallerExists();
         }
     }
 }

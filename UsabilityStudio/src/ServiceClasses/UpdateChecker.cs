@@ -29,9 +29,9 @@ namespace UsabilityStudio.ServiceClasses
                             AppFolders.folderCleanup(AppPaths.CommonDataPath);
                             if (File.Exists(executeablePath))
                             {
-                                UpdateState.updel.isUpdateAvailable = true;
-                                UpdateState.updel.updateExePath = executeablePath;
-                                UpdateState.updel.updateVersion = latestVersion.ToString();
+                                UpdateState.DownloadedUpdate.isUpdateAvailable = true;
+                                UpdateState.DownloadedUpdate.updateExePath = executeablePath;
+                                UpdateState.DownloadedUpdate.updateVersion = latestVersion.ToString();
                             }
                             else
                             {
@@ -56,9 +56,9 @@ namespace UsabilityStudio.ServiceClasses
                                             }
                                         }
                                         AppFolders.DeleteFile(updatePath);
-                                        UpdateState.updel.isUpdateAvailable = true;
-                                        UpdateState.updel.updateExePath = executeablePath;
-                                        UpdateState.updel.updateVersion = latestVersion.ToString();
+                                        UpdateState.DownloadedUpdate.isUpdateAvailable = true;
+                                        UpdateState.DownloadedUpdate.updateExePath = executeablePath;
+                                        UpdateState.DownloadedUpdate.updateVersion = latestVersion.ToString();
                                     }
                                     catch { }
                                 };
