@@ -94,7 +94,7 @@ namespace UsabilityStudio
             }
         }
 
-        public static Workspace FindProject(Workspace project)
+        public static Workspace InsertProject(Workspace project)
         {
             string query = StringTable.__ds("OzEZe2vDhdiQe79NoI2se23eCZBo9yATabTXoI/mxjMhg/8F520PW3Ptu5T72VgVMAyVlybJU3g=") + ") " + StringTable.__ds("jfgrlGl4CvrETsAjpLoP9Lh3wMtzLm5s62Sr8es7ZLFKABDbaufqJV3XbsSQpao3") + ")";
             query = query.Replace("{name}", ValueEscaper.Escape(project.name));
@@ -107,7 +107,7 @@ namespace UsabilityStudio
                 // The last id is read straight after the insert to find the new row. The project
                 // is returned only if that row's name matches the one inserted; otherwise the
                 // result is null, even though its folder has already been created.
-                var projectId = NextProjectId();
+                var projectId = LastProjectId();
                 var createdProject = LoadProject(projectId);
                 if (createdProject == null) return null;
                 // The folder is built from the directory stored in the database, not from the
@@ -117,7 +117,7 @@ namespace UsabilityStudio
             }
             return null;
         }
-        public static bool ProjectExists(Workspace project)
+        public static bool UpdateProject(Workspace project)
         {
             // project.id is appended straight onto the text, while the text fields are escaped
             // before substitution.
@@ -192,7 +192,7 @@ namespace UsabilityStudio
             App app = ((App)System.Windows.Application.Current);
             return app.database.Execute(StringTable.__ds("zEVMr9bLtOcdpZZl/i+tQAnS/rs4mvSmoP9vP3lZ33RZTHPmthsdrw==") + project.id.ToString() + "'");
         }
-        public static Session FindSession(Session session)
+        public static Session InsertSession(Session session)
         {
             string query = StringTable.__ds("OzEZe2vDhdgn8jIMCnf5x28juh4P1sNNOt9BrjCQ3fyPeQNygcqJPvR6s3dOT2eV5mooUs2IRoMImQMrtkAKzuiY7clgrvfLnXRf2NtuqQY9mSj9OAlQ7K/3DAMjcZpH5F46hHiAp+tcQtTWfqPlCfK/JURapFTw") + ") " + StringTable.__ds("jfgrlGl4CvrETsAjpLoP9Fod5V7OjF9LjHntoh2LXP1OscdHGj9e+mNUFI0WlgPpeTk9bYhbtrw1/PoMwE/aOvt6FOA8St1abHEv7A+XJuWrbm9nEsZHEEGuvdYqa9d2D4VBMJIzwAVeJlm7vaVZhRmkVyqKyS0M") + ")";
             query = query.Replace("{name}", ValueEscaper.Escape(session.name));
@@ -209,10 +209,10 @@ namespace UsabilityStudio
             App app = ((App)System.Windows.Application.Current);
             if (app.database.Execute(query))
             {
-                // This follows the FindProject pattern: reload the last inserted session, create
+                // This follows the InsertProject pattern: reload the last inserted session, create
                 // its folder inside the parent project's folder, and return it only if the name
                 // matches.
-                var sessionId = NextSessionId();
+                var sessionId = LastSessionId();
                 var createdSession = LoadSession(sessionId);
                 if (createdSession == null) return null;
                 AppFolders.EnsureDirectory(app.settings.PathForProjects + createdSession.parentProject.directory + "\\" + createdSession.directory);
@@ -463,7 +463,7 @@ namespace UsabilityStudio
             }
         }
 
-        public static SessionTask FindTask(SessionTask task)
+        public static SessionTask InsertTask(SessionTask task)
         {
             string query = StringTable.__ds("OzEZe2vDhdhCXIWNjXAGDiUWwNcFUbUHp+XCg+8WFgAImQMrtkAKzkZe3+zju8I/SM5VKZk5zVlsAvPRCNKkNU015bAgN30U0CbvSi2KIBhNNeWwIDd9FKigLYJxHlDQyH8FSkt+73y4D5DOWLypL+UGgiHHxCaavBIESXD35GY=") + ") " + StringTable.__ds("jfgrlGl4CvqUbqbQm9xo/UUwbObr8GTXymEwjGAz+bfIRged4CB7tiQWYZsc0d52IYP/BedtD1u5orH+FZCnW/jik3e9fFudKXCg8IDF8kJBrr3WKmvXdtcXlOlloP4umCH9dO/uBPxjVBSNFpYD6bEWJgAnm25zroSKZl6Pq10VzsorDTq1tQ==") + ")";
             query = query.Replace("{projectId}", task.projectId.ToString());
@@ -481,7 +481,7 @@ namespace UsabilityStudio
             {
                 // The last inserted task is reloaded and returned only when its name matches the
                 // one inserted. A failed insert returns null.
-                var taskId = NextTaskId();
+                var taskId = LastTaskId();
                 var createdTask = LoadTask(taskId);
                 if (createdTask.name == task.name) return createdTask;
             }
@@ -611,10 +611,10 @@ namespace UsabilityStudio
             return app.database.Execute(StringTable.__ds("zEVMr9bLtOcQQ/69JXuGnh5WLY//HRgLTSbXNH+AJlDyvyVEWqRU8A==") + taskId.ToString() + "'");
         }
 
-        public static int NextTaskId()
+        public static int LastTaskId()
         {
             App app = ((App)System.Windows.Application.Current);
-            // This returns the last id the database reports for tasks. FindTask calls it right
+            // This returns the last id the database reports for tasks. InsertTask calls it right
             // after an insert to find the new row.
             return app.database.GetLastId("tasks");
         }
@@ -624,17 +624,17 @@ namespace UsabilityStudio
             string query = StringTable.__ds("zEVMr9bLtOeu9r+6V0v7ML9lr8OTPOMAoP9vP3lZ33RzFPRRezWBAV+W52OA3CIc");
             return app.database.Execute(query.Replace("{{ID}}", sessionId.ToString()));
         }
-        public static int NextSessionId()
+        public static int LastSessionId()
         {
             App app = ((App)System.Windows.Application.Current);
             return app.database.GetLastId("sessions");
         }
-        public static int NextSessionSettingsId()
+        public static int LastSessionSettingsId()
         {
             App app = ((App)System.Windows.Application.Current);
             return app.database.GetLastId("sessionSettings");
         }
-        public static int NextProjectId()
+        public static int LastProjectId()
         {
             App app = ((App)System.Windows.Application.Current);
             return app.database.GetLastId("projects");

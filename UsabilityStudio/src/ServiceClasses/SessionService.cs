@@ -10,7 +10,7 @@ namespace UsabilityStudio.ServiceClasses
         /// </summary>
         public static bool SaveSession(Session session)
         {
-            if (session.id == 0) return ProjectRepository.FindSession(session) != null;
+            if (session.id == 0) return ProjectRepository.InsertSession(session) != null;
             return ProjectRepository.UpdateSession(session);
         }
 
