@@ -150,7 +150,6 @@ namespace UsabilityStudio
                 // tasks, media, statistics and settings. It may also insert default settings rows.
                 project.Sessions = LoadSessionsForProject(project);
             }
-            table = null;
             return project;
         }
         public static void AssignSessionDirectory(Session session)
@@ -181,7 +180,6 @@ namespace UsabilityStudio
                     projects.Add(project);
                 }
             }
-            table = null;
             // Sessions are loaded only after the whole project table has been read, with one query
             // per project plus the per-session queries.
             foreach (var project in projects) project.Sessions = LoadSessionsForProject(project);
@@ -330,7 +328,6 @@ namespace UsabilityStudio
                 SessionService.LoadMedia(session);
                 SessionService.LoadStatistics(session);
             }
-            table = null;
             // Settings are ensured only for a session that was found.
             if (session == null) return null;
             EnsureSessionSettings(app, session);
@@ -364,7 +361,6 @@ namespace UsabilityStudio
                     cursorType = (CursorType.CursorStyle)Database.GetInt(table, 0, 13),
                 };
             }
-            table = null;
             return settings;
         }
         public static List<Session> LoadSessions()
@@ -388,7 +384,6 @@ namespace UsabilityStudio
                     sessions.Add(session);
                 }
             }
-            table = null;
             foreach (var session in sessions)
             {
                 session.tasks = LoadTasksForSession(session.id);
@@ -415,7 +410,6 @@ namespace UsabilityStudio
                     sessions.Add(session);
                 }
             }
-            table = null;
             // Tasks and settings are fetched after the loop over the result table, with separate
             // queries for each session. EnsureSessionSettings may insert a settings row here.
             foreach (var session in sessions)
@@ -529,20 +523,19 @@ namespace UsabilityStudio
                     mark = Database.GetDouble(table, 0, 9),
                 };
             }
-            table = null;
             return task;
         }
         public static List<SessionTask> LoadTasks()
         {
             App app = ((App)System.Windows.Application.Current);
-            List<SessionTask> les = new List<SessionTask>();
+            List<SessionTask> tasks = new List<SessionTask>();
 
             System.Data.DataTable table = app.database.Select(StringTable.__ds("f32KE+41rIb4xAoS19XtT6flwoPvFhYACJkDK7ZACs5GXt/s47vCP0jOVSmZOc1ZbALz0QjSpDVNNeWwIDd9FNAm70otiiAYTTXlsCA3fRSooC2CcR5Q0Mh/BUpLfu98uA+Qzli8qS/lBoIhx8Qmmg7aaSb2r8MkEEP+vSV7hp7q9H6XzpeLSdZuMPkjPMZ7PZnOoMTrrak="));
             if (table != null && table.Rows.Count > 0)
             {
                 for (int row = 0; row < table.Rows.Count; row++)
                 {
-                    SessionTask le = new SessionTask()
+                    SessionTask task = new SessionTask()
                     {
                         id = Database.GetInt(table, row, 0),
                         projectId = Database.GetInt(table, row, 1),
@@ -555,13 +548,12 @@ namespace UsabilityStudio
                         position = Database.GetInt(table, row, 8),
                         mark = Database.GetDouble(table, row, 9),
                     };
-                    les.Add(le);
+                    tasks.Add(task);
 
                 }
             }
-            table = null;
             
-            return les;
+            return tasks;
         }
 
         public static List<SessionTask> LoadTasksForSession(int sessionId)
@@ -575,7 +567,7 @@ namespace UsabilityStudio
             {
                 for (int row = 0; row < table.Rows.Count; row++)
                 {
-                    SessionTask le = new SessionTask()
+                    SessionTask task = new SessionTask()
                     {
                         id = Database.GetInt(table, row, 0),
                         projectId = Database.GetInt(table, row, 1),
@@ -588,14 +580,13 @@ namespace UsabilityStudio
                         position = Database.GetInt(table, row, 8),
                         mark = Database.GetDouble(table, row, 9),
                     };
-                    tasks.Add(le);
+                    tasks.Add(task);
 
                 }
             }
-            table = null;
             // Tasks come back ordered by position. OrderBy is stable, so tasks with equal
             // positions keep the order the query returned.
-            tasks = tasks.OrderBy(x => { return x.position; }).ToList();
+            tasks = tasks.OrderBy(x => x.position).ToList();
             return tasks;
         }
 
@@ -641,13 +632,13 @@ namespace UsabilityStudio
         }
 
 
-        public static bool MoveSession(CodecSettings Setting, USProject sourceProject, USProject targetProject, USSession Test)
+        public static bool MoveSession(CodecSettings usabilityStudioSettings, USProject sourceProject, USProject targetProject, USSession session)
         {
             // The target folder has to exist before the File.Move calls below. CreateDirectory
             // does nothing when it already exists.
-            Directory.CreateDirectory(Setting.PathForProjects + targetProject.folderName + "\\" + Test.folderName + "");
-            string sourceFolder = Setting.PathForProjects + sourceProject.folderName + "\\" + Test.folderName + "\\";
-            string targetFolder = Setting.PathForProjects + targetProject.folderName + "\\" + Test.folderName + "\\";
+            Directory.CreateDirectory(usabilityStudioSettings.PathForProjects + targetProject.folderName + "\\" + session.folderName);
+            string sourceFolder = usabilityStudioSettings.PathForProjects + sourceProject.folderName + "\\" + session.folderName + "\\";
+            string targetFolder = usabilityStudioSettings.PathForProjects + targetProject.folderName + "\\" + session.folderName + "\\";
 
             // Only these five named files are moved, and each only if present. File.Move throws
             // IOException when the target already holds a file of that name, which leaves the
@@ -660,8 +651,8 @@ namespace UsabilityStudio
 
             // The session lists change only after every move has succeeded, so an exception above
             // leaves both lists as they were.
-            targetProject.sessions.Add(Test);
-            sourceProject.sessions.Remove(Test);
+            targetProject.sessions.Add(session);
+            sourceProject.sessions.Remove(session);
 
             // The source folder is removed only once it is empty; any file other than the five
             // moved above stays in it.
@@ -670,22 +661,22 @@ namespace UsabilityStudio
         }
         public static USSession CreateSession(CodecSettings usabilityStudioSettings, USProject project, int sessionId, string sessionName, string sessionDescription)
         {
-            USSession Session = new USSession();
-            Session.Id = sessionId;
-            Session.Name = sessionName;
-            Session.Duration = 0;
-            Session.MiddleValue = 0;
-            Session.Description = sessionDescription;
+            USSession session = new USSession();
+            session.Id = sessionId;
+            session.Name = sessionName;
+            session.Duration = 0;
+            session.MiddleValue = 0;
+            session.Description = sessionDescription;
             // AddSessionToProject always returns true, so this returns the new session unless
             // creating the folder throws.
-            if (AddSessionToProject(usabilityStudioSettings, project, Session)) return Session;
+            if (AddSessionToProject(usabilityStudioSettings, project, session)) return session;
             return null;
         }
-        public static bool AddSessionToProject(CodecSettings usabilityStudioSettings, USProject project, USSession Session)
+        public static bool AddSessionToProject(CodecSettings usabilityStudioSettings, USProject project, USSession session)
         {
-            AppFolders.EnsureDirectory(usabilityStudioSettings.PathForProjects + project.folderName + "\\" + Session.folderName);
+            AppFolders.EnsureDirectory(usabilityStudioSettings.PathForProjects + project.folderName + "\\" + session.folderName);
             // There is no duplicate check, so adding the same session twice lists it twice.
-            project.sessions.Add(Session);
+            project.sessions.Add(session);
             return true;
         }
 
