@@ -67,34 +67,33 @@ namespace UsabilityStudio.Windows
             // Setting SelectedIndex raises SelectionChanged at once. The primary camera is chosen
             // before the secondary list is filled, so that first event finds no secondary camera
             // and releases both graphs. Previews start only once the secondary camera is set.
-            foreach(var li in DsDevice.GetDevicesOfCat(FilterCategory.VideoInputDevice))
-                PrimaryVideoComboBox.Items.Add(li.Name);
-            int _ln;
+            foreach(var device in DsDevice.GetDevicesOfCat(FilterCategory.VideoInputDevice))
+                PrimaryVideoComboBox.Items.Add(device.Name);
             // A stored device that is unset or no longer present falls back to the first entry.
-            _ln=PrimaryVideoComboBox.Items.IndexOf(CurrentApp.settings.PrimaryVideoDevice);
-            if(-1==_ln) PrimaryVideoComboBox.SelectedIndex=0;
-            else PrimaryVideoComboBox.SelectedIndex=_ln;
-            foreach(var li in DsDevice.GetDevicesOfCat(FilterCategory.VideoInputDevice))
-                SecondaryVideoComboBox.Items.Add(li.Name);
-            _ln=SecondaryVideoComboBox.Items.IndexOf(CurrentApp.settings.SecondaryVideoDevice);
-            if(-1==_ln) SecondaryVideoComboBox.SelectedIndex=0;
-            else SecondaryVideoComboBox.SelectedIndex=_ln;
+            int index=PrimaryVideoComboBox.Items.IndexOf(CurrentApp.settings.PrimaryVideoDevice);
+            if(-1==index) PrimaryVideoComboBox.SelectedIndex=0;
+            else PrimaryVideoComboBox.SelectedIndex=index;
+            foreach(var device in DsDevice.GetDevicesOfCat(FilterCategory.VideoInputDevice))
+                SecondaryVideoComboBox.Items.Add(device.Name);
+            index=SecondaryVideoComboBox.Items.IndexOf(CurrentApp.settings.SecondaryVideoDevice);
+            if(-1==index) SecondaryVideoComboBox.SelectedIndex=0;
+            else SecondaryVideoComboBox.SelectedIndex=index;
 
-            foreach(var li in DsDevice.GetDevicesOfCat(FilterCategory.AudioInputDevice))
-                PrimaryAudioComboBox.Items.Add(li.Name);
+            foreach(var device in DsDevice.GetDevicesOfCat(FilterCategory.AudioInputDevice))
+                PrimaryAudioComboBox.Items.Add(device.Name);
             // The string-table entry is appended after the devices, so index 0, the fallback, is
             // still the first device when one exists.
             PrimaryAudioComboBox.Items.Add(SketchmanStudio.StringTable.__ds("r5qtjguSWgc="));
-            _ln=PrimaryAudioComboBox.Items.IndexOf(CurrentApp.settings.PrimaryAudioDevice);
-            if(-1==_ln) PrimaryAudioComboBox.SelectedIndex=0;
-            else PrimaryAudioComboBox.SelectedIndex=_ln;
+            index=PrimaryAudioComboBox.Items.IndexOf(CurrentApp.settings.PrimaryAudioDevice);
+            if(-1==index) PrimaryAudioComboBox.SelectedIndex=0;
+            else PrimaryAudioComboBox.SelectedIndex=index;
 
-            foreach(var li in DsDevice.GetDevicesOfCat(FilterCategory.AudioInputDevice))
-                SecondaryAudioComboBox.Items.Add(li.Name);
+            foreach(var device in DsDevice.GetDevicesOfCat(FilterCategory.AudioInputDevice))
+                SecondaryAudioComboBox.Items.Add(device.Name);
             SecondaryAudioComboBox.Items.Add(SketchmanStudio.StringTable.__ds("r5qtjguSWgc="));
-            _ln=SecondaryAudioComboBox.Items.IndexOf(CurrentApp.settings.SecondaryAudioDevice);
-            if(-1==_ln) SecondaryAudioComboBox.SelectedIndex=0;
-            else SecondaryAudioComboBox.SelectedIndex=_ln;
+            index=SecondaryAudioComboBox.Items.IndexOf(CurrentApp.settings.SecondaryAudioDevice);
+            if(-1==index) SecondaryAudioComboBox.SelectedIndex=0;
+            else SecondaryAudioComboBox.SelectedIndex=index;
 
             // A compressor is listed only if its lowercased name contains at least one
             // SupportedCodecs entry. Contains is case-sensitive, so an entry with capitals never
@@ -106,9 +105,9 @@ namespace UsabilityStudio.Windows
                             .Count())
                     VideoCompressorComboBox.Items.Add(device.Name);
                         
-            _ln=VideoCompressorComboBox.Items.IndexOf(CurrentApp.settings.VideoCompressor);
-            if(-1==_ln) VideoCompressorComboBox.SelectedIndex=0;
-            else VideoCompressorComboBox.SelectedIndex=_ln;
+            index=VideoCompressorComboBox.Items.IndexOf(CurrentApp.settings.VideoCompressor);
+            if(-1==index) VideoCompressorComboBox.SelectedIndex=0;
+            else VideoCompressorComboBox.SelectedIndex=index;
             UpdateSaveButton();
         }
 
@@ -119,29 +118,27 @@ namespace UsabilityStudio.Windows
             primaryPipeline.ReleaseGraph();
             secondaryPipeline.ReleaseGraph();
 
-            string _ls1, _ls2, _ls3, _ls4, _ls5;
-            _ls1=PrimaryVideoComboBox.SelectedItem as string;
-            _ls2=SecondaryVideoComboBox.SelectedItem as string;
-            _ls3=PrimaryAudioComboBox.SelectedItem as string;
-            _ls4=SecondaryAudioComboBox.SelectedItem as string;
-            _ls5=VideoCompressorComboBox.SelectedItem as string;
+            string primaryVideo=PrimaryVideoComboBox.SelectedItem as string;
+            string secondaryVideo=SecondaryVideoComboBox.SelectedItem as string;
+            string primaryAudio=PrimaryAudioComboBox.SelectedItem as string;
+            string secondaryAudio=SecondaryAudioComboBox.SelectedItem as string;
+            string videoCompressor=VideoCompressorComboBox.SelectedItem as string;
 
-            if(string.IsNullOrEmpty(_ls1) || string.IsNullOrEmpty(_ls2) || _ls1==_ls2) return;
+            if(string.IsNullOrEmpty(primaryVideo) || string.IsNullOrEmpty(secondaryVideo) || primaryVideo==secondaryVideo) return;
 
             // Equal audio choices are accepted only when both are "None".
-            if(_ls3==_ls4 && (!"None".Equals(_ls4))) return;
+            if(primaryAudio==secondaryAudio && (!"None".Equals(secondaryAudio))) return;
 
-            if(string.IsNullOrEmpty(_ls5)) return;
+            if(string.IsNullOrEmpty(videoCompressor)) return;
 
-            SessionEditWindow editWindow;
-            editWindow=new SessionEditWindow();
+            SessionEditWindow editWindow=new SessionEditWindow();
             editWindow.Owner=this;
             editWindow.Session=Session;
-            editWindow.PrimaryVideoDevice=_ls1;
-            editWindow.SecondaryVideoDevice=_ls2;
-            editWindow.PrimaryAudioDevice=_ls3;
-            editWindow.SecondaryAudioDevice=_ls4;
-            editWindow.VideoCompressor=_ls5;
+            editWindow.PrimaryVideoDevice=primaryVideo;
+            editWindow.SecondaryVideoDevice=secondaryVideo;
+            editWindow.PrimaryAudioDevice=primaryAudio;
+            editWindow.SecondaryAudioDevice=secondaryAudio;
+            editWindow.VideoCompressor=videoCompressor;
             // ShowDialog blocks until the editor closes. The session is saved afterwards, whatever
             // the editor's result.
             editWindow.ShowDialog();
@@ -151,9 +148,9 @@ namespace UsabilityStudio.Windows
             mainWindow.SessionListBox.Items.Refresh();
             // Clearing and restoring the index makes the main list raise SelectionChanged again,
             // so its selection handlers rerun for the same item.
-            var _ln=mainWindow.SessionListBox.SelectedIndex;
+            var index=mainWindow.SessionListBox.SelectedIndex;
             mainWindow.SessionListBox.SelectedIndex=-1;
-            mainWindow.SessionListBox.SelectedIndex=_ln;
+            mainWindow.SessionListBox.SelectedIndex=index;
             this.Close();
         }
 
@@ -170,18 +167,18 @@ namespace UsabilityStudio.Windows
 
         private void PrimaryVideoComboBox_SelectionChanged(object sender,SelectionChangedEventArgs e)
         {
-            string _ls1=PrimaryVideoComboBox.SelectedItem as string;
-            string _ls2=SecondaryVideoComboBox.SelectedItem as string;
+            string primaryVideo=PrimaryVideoComboBox.SelectedItem as string;
+            string secondaryVideo=SecondaryVideoComboBox.SelectedItem as string;
             // Both previews run only when two different, non-empty cameras are chosen. Otherwise
             // both graphs are released, so this dialog never opens one camera in both pipelines.
-            if(_ls1!=_ls2 && !string.IsNullOrEmpty(_ls1) && !string.IsNullOrEmpty(_ls2))
+            if(primaryVideo!=secondaryVideo && !string.IsNullOrEmpty(primaryVideo) && !string.IsNullOrEmpty(secondaryVideo))
             {
                 try
                 {
                     // Both pipelines restart on every camera change. A failure in either is shown
                     // and leaves the dialog open.
-                    primaryPipeline.StartPreview(_ls1, PrimaryPreviewHost.Child.Handle);
-                    secondaryPipeline.StartPreview(_ls2, SecondaryPreviewHost.Child.Handle);
+                    primaryPipeline.StartPreview(primaryVideo, PrimaryPreviewHost.Child.Handle);
+                    secondaryPipeline.StartPreview(secondaryVideo, SecondaryPreviewHost.Child.Handle);
                 }
                 catch(Exception exc)
                 {
@@ -203,14 +200,14 @@ namespace UsabilityStudio.Windows
 
         private void SecondaryVideoComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            string _ls1=PrimaryVideoComboBox.SelectedItem as string;
-            string _ls2=SecondaryVideoComboBox.SelectedItem as string;
-            if(_ls1!=_ls2 && !string.IsNullOrEmpty(_ls1) && !string.IsNullOrEmpty(_ls2))
+            string primaryVideo=PrimaryVideoComboBox.SelectedItem as string;
+            string secondaryVideo=SecondaryVideoComboBox.SelectedItem as string;
+            if(primaryVideo!=secondaryVideo && !string.IsNullOrEmpty(primaryVideo) && !string.IsNullOrEmpty(secondaryVideo))
             {
                 try
                 {
-                    primaryPipeline.StartPreview(_ls1, PrimaryPreviewHost.Child.Handle);
-                    secondaryPipeline.StartPreview(_ls2, SecondaryPreviewHost.Child.Handle);
+                    primaryPipeline.StartPreview(primaryVideo, PrimaryPreviewHost.Child.Handle);
+                    secondaryPipeline.StartPreview(secondaryVideo, SecondaryPreviewHost.Child.Handle);
                 }
                 catch(Exception exc)
                 {
@@ -244,25 +241,24 @@ namespace UsabilityStudio.Windows
         /// </summary>
         private void UpdateSaveButton()
         {
-            string _ls1, _ls2, _ls3, _ls4, _ls5;
-            _ls1=PrimaryVideoComboBox.SelectedItem as string;
-            _ls2=SecondaryVideoComboBox.SelectedItem as string;
-            _ls3=PrimaryAudioComboBox.SelectedItem as string;
-            _ls4=SecondaryAudioComboBox.SelectedItem as string;
-            _ls5=VideoCompressorComboBox.SelectedItem as string;
+            string primaryVideo=PrimaryVideoComboBox.SelectedItem as string;
+            string secondaryVideo=SecondaryVideoComboBox.SelectedItem as string;
+            string primaryAudio=PrimaryAudioComboBox.SelectedItem as string;
+            string secondaryAudio=SecondaryAudioComboBox.SelectedItem as string;
+            string videoCompressor=VideoCompressorComboBox.SelectedItem as string;
             // Saving needs two chosen cameras that differ.
-            if(string.IsNullOrEmpty(_ls1) || string.IsNullOrEmpty(_ls2) || _ls1==_ls2)
+            if(string.IsNullOrEmpty(primaryVideo) || string.IsNullOrEmpty(secondaryVideo) || primaryVideo==secondaryVideo)
             {
                 SaveButton.IsEnabled=false;
                 return;
             }
             // Two equal audio choices block saving unless both are "None".
-            if(_ls3==_ls4 && (!"None".Equals(_ls4)))
+            if(primaryAudio==secondaryAudio && (!"None".Equals(secondaryAudio)))
             {
                 SaveButton.IsEnabled=false;
                 return;
             }
-            if(null==_ls5)
+            if(null==videoCompressor)
             {
                 SaveButton.IsEnabled=false;
                 return;
