@@ -99,7 +99,6 @@ namespace UsabilityStudio.Windows {
         }
 
         private void FinishWorker_DoWork(object sender, DoWorkEventArgs e) {
-            BackgroundWorker worker = sender as BackgroundWorker;
             FinishingSessionInfo data = e.Argument as FinishingSessionInfo;
             Session session = data.Session;
 
@@ -116,7 +115,7 @@ namespace UsabilityStudio.Windows {
             // A preview is saved only when MoveFile returns true, so the screen file is at its
             // session path.
             if (MoveFile(data.VideoPath, session.objectiveScreenPath)) {
-                // The time argument is a frame offset: this takes the 15th frame after FirstFrame.
+                // The offset 15 takes the 15th frame after FirstFrame.
                 SavePreviewFrame(session.objectiveScreenPath, 15, session.objectiveScreenPreview);
                 session.previewScreen = session.objectiveScreenPreview;
             }
@@ -152,18 +151,17 @@ namespace UsabilityStudio.Windows {
             this.Close();
         }
 
-        void SavePreviewFrame(String inPath, int time, String resultPath) {
+        void SavePreviewFrame(String inPath, int frameOffset, String resultPath) {
             if (File.Exists(inPath)) {
                 AviFile extracting = new AviFile();
                 var data = extracting.extractFrameBegin(inPath);
-                var frame = extracting.extractFrame(data.FirstFrame + time, data);
+                var frame = extracting.extractFrame(data.FirstFrame + frameOffset, data);
                 extracting.extractFrameEnd(data);
                 // Clears any earlier preview at resultPath before the PNG is written.
                 DeleteFile(resultPath);
                 frame.Save(resultPath, ImageFormat.Png);
                 frame.Dispose();
                 extracting.closeFile();
-                extracting = null;
             }
         }
 
@@ -173,21 +171,21 @@ namespace UsabilityStudio.Windows {
 
             // Chunk size is 10,000,000 bytes, reused for every file.
             byte[] buffer = new byte[10 * 1000 * 1000];
-            double makedData = 0;
+            double copiedBytes = 0;
             foreach (String dataFile in data.Files) {
                 using (FileStream sourceStream = new FileStream(dataFile, FileMode.Open, FileAccess.Read, FileShare.Read)) {
                     String resultFile = dataFile.Replace(data.SourceFolder, data.TargetFolder);
                     using (FileStream destStream = new FileStream(resultFile, FileMode.Create)) {
-                        int length = sourceStream.Read(buffer, 0, 10 * 1000 * 1000);
+                        int length = sourceStream.Read(buffer, 0, buffer.Length);
                         while (0 < length) {
                             destStream.Write(buffer, 0, length);
-                            makedData += length;
+                            copiedBytes += length;
                             // Whole percent of all bytes, e.g. 30,000,000 of 120,000,000 copied
                             // gives 25. If TotalBytes is zero every file is empty, so this line
                             // never runs.
-                            data.Percent = (int)((makedData * 100) / data.TotalBytes);
+                            data.Percent = (int)((copiedBytes * 100) / data.TotalBytes);
                             worker.ReportProgress(data.Percent);
-                            length = sourceStream.Read(buffer, 0, 10 * 1000 * 1000);
+                            length = sourceStream.Read(buffer, 0, buffer.Length);
                         }
                     }
                     sourceStream.Close();
