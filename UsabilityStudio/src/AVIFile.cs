@@ -526,8 +526,6 @@ IntPtr pavi
                 // WriteFrame disposes the bitmap it was given, or its repaired copy, so the caller
                 // must not use it afterwards.
                 frame.Dispose();
-                frame = null;
-                bitmapData = null;
                 // lastFrameNumber advances only on a successful write, so a frame number that
                 // failed can be written again.
                 if (res == 0)
@@ -638,7 +636,7 @@ IntPtr pavi
                 ref FileHandle, // Pointer to File
                 sFileAvi,  // File Path
                 OF_READ, // Read only access
-                0); // Must be 0 or NULLL
+                0); // Must be 0 or NULL
 
             if (res != 0)
             {
@@ -659,7 +657,7 @@ IntPtr pavi
                 FileHandle, // AVI file 
                 out aviStream, // stream (our new variable)
                 streamtypeVIDEO, // Get Video stream out of the AVI file (there also audio streams and other ones)
-                0); // ourstance stream 0 (first video stream, if we take #1 then we would get the next video stream of this file)
+                0); // instance stream 0 (first video stream, if we take #1 then we would get the next video stream of this file)
 
             if (res != 0)
             {
@@ -674,20 +672,14 @@ IntPtr pavi
             AVIStreamInfo(aviStream, ref streaminfo, Marshal.SizeOf(streaminfo));
             frameRate = streaminfo.dwRate;
             // Number of frames in clip
-            int lstart;
-            int lastframe;
-
-            lastframe = 0;
-            lstart = 0;
-
-            lstart = AVIStreamStart(aviStream.ToInt32());
+            int lstart = AVIStreamStart(aviStream.ToInt32());
             if (-1 == lstart)
             {
                 AVIStreamRelease(aviStream); // close the stream
                 AVIFileExit(); // Close engine
                 return (-1);
             }
-            lastframe = AVIStreamLength(aviStream.ToInt32());
+            int lastframe = AVIStreamLength(aviStream.ToInt32());
             if (-1 == lastframe)
             {
                 AVIStreamRelease(aviStream); // close the stream
@@ -737,8 +729,7 @@ IntPtr pavi
                 // premier header
                 IntPtr ptr = Marshal.AllocHGlobal(header.Length);
                 Marshal.StructureToPtr(bih, ptr, false);
-                ptrDat = ptr.ToInt32();
-                Marshal.Copy(new IntPtr(ptrDat), header, 0, header.Length);
+                Marshal.Copy(ptr, header, 0, header.Length);
                 Marshal.FreeHGlobal(ptr); // free memory
 
 
@@ -796,7 +787,7 @@ IntPtr pavi
                 ref FileHandle, // Pointer to File
                 sFileAvi,  // File Path
                 OF_READ, // Read only access
-                0); // Must be 0 or NULLL
+                0); // Must be 0 or NULL
 
             if (aviError(res, "AVIFileOpenW", sFileAvi))
             {
@@ -810,7 +801,7 @@ IntPtr pavi
                 FileHandle, // AVI file 
                 out p, // stream (our new variable)
                 streamtypeAUDIO, // Get Audio stream out of the AVI file (there also video streams and other ones)
-                0); // ourstance stream 0 (first audio stream, if we take #1 then we would get the next audio stream of this file)
+                0); // instance stream 0 (first audio stream, if we take #1 then we would get the next audio stream of this file)
             if (!aviError(res, "AVIFileGetStream",""))
             {
                 PCMWAVEFORMAT fmt = new PCMWAVEFORMAT();
@@ -859,7 +850,7 @@ IntPtr pavi
                 ref FileHandle, // Pointer to File
                 sFileAvi,  // File Path
                 OF_READ, // Read only access
-                0); // Must be 0 or NULLL
+                0); // Must be 0 or NULL
 
             if (aviError(res, "AVIFileOpenW", sFileAvi))
             {
@@ -884,7 +875,7 @@ IntPtr pavi
                 FileHandle, // AVI file 
                 out videoStream, // stream (our new variable)
                 streamtypeVIDEO, // Get Video stream out of the AVI file (there also audio streams and other ones)
-                0); // ourstance stream 0 (first video stream, if we take #1 then we would get the next video stream of this file)
+                0); // instance stream 0 (first video stream, if we take #1 then we would get the next video stream of this file)
 
             if (res != 0)
             {
@@ -976,8 +967,7 @@ IntPtr pavi
             // premier header
             IntPtr ptr = Marshal.AllocHGlobal(header.Length);
             Marshal.StructureToPtr(data.FormatHeader, ptr, false);
-            ptrDat = ptr.ToInt32();
-            Marshal.Copy(new IntPtr(ptrDat), header, 0, header.Length);
+            Marshal.Copy(ptr, header, 0, header.Length);
             Marshal.FreeHGlobal(ptr); // free memory
 
             // make FileHeader
@@ -1015,7 +1005,7 @@ IntPtr pavi
 					return bitmap;
 			}
             Bitmap c = null;
-			bool succeded = false;
+			bool succeeded = false;
 			try
 			{
 				c = new Bitmap(b.Width, b.Height);
@@ -1023,14 +1013,14 @@ IntPtr pavi
 				{
 					g.DrawImage(b, 0, 0);
 				}
-				succeded = true;
+				succeeded = true;
 			}
 			catch(Exception)
 			{}
 			// Second attempt for bitmaps GDI+ can decode but not draw. They are saved as a PNG
 			// file in the common folder and re-encoded through WPF, and the image decoded from
 			// that is drawn instead.
-			if(!succeded)
+			if(!succeeded)
 			{
 				try
 				{
@@ -1050,7 +1040,7 @@ IntPtr pavi
 								g.DrawImage(b, 0, 0);
 							}
 						}
-						succeded = true;
+						succeeded = true;
 					}
 				}
 				catch(Exception)
@@ -1077,7 +1067,7 @@ IntPtr pavi
         /// </summary>
         public void extractFrameEnd(ExtractFrameData data)
         {
-            int rc = AVIStreamGetFrameClose(data.FrameHandle);
+            AVIStreamGetFrameClose(data.FrameHandle);
             closeFile();
         }
 
@@ -1099,14 +1089,14 @@ IntPtr pavi
     ref pAviFile, // Pointer to File
     sFileAvi,  // File Path
     OF_READWRITE, // Read/write access
-    0); // Must be 0 or NULLL
+    0); // Must be 0 or NULL
 
             IntPtr p;
             res = AVIFileGetStream(
                 pAviFile, // AVI file 
                 out p, // stream (our new variable)
                 streamtypeAUDIO, // Get Audio stream out of the AVI file (there also video streams and other ones)
-                0); // ourstance stream 0 (first audio stream, if we take #1 then we would get the next audio stream of this file)
+                0); // instance stream 0 (first audio stream, if we take #1 then we would get the next audio stream of this file)
 
             PCMWAVEFORMAT fmt = new PCMWAVEFORMAT();
             int cbfmt = Marshal.SizeOf(fmt);
@@ -1204,7 +1194,7 @@ IntPtr pavi
         /// </summary>
         public bool addAudioStream(string fileNameVideo, string fileNameAudio, int position)
         {
-            bool succeded = true;
+            bool succeeded = true;
             AVIFileInit();
             // This second AviFile holds only the handle of the audio source file. It is released
             // with AVIFileRelease below rather than closeFile, so AVIFileExit runs once for the
@@ -1221,7 +1211,7 @@ IntPtr pavi
                 ref FileHandle, // Pointer to File
                 fileNameVideo,  // File Path
                 OF_READWRITE, // Read/write access
-                0); // Must be 0 or NULLL
+                0); // Must be 0 or NULL
 
             if(!aviError(res, "AVIFileOpenW", fileNameVideo))
             {
@@ -1229,7 +1219,7 @@ IntPtr pavi
                     ref instanceAudio.FileHandle, // Pointer to File
                     fileNameAudio,  // File Path
                     OF_READWRITE, // Read/write access
-                    0); // Must be 0 or NULLL
+                    0); // Must be 0 or NULL
 
                 if(!aviError(res, "AVIFileOpenW", fileNameAudio))
                 {
@@ -1237,7 +1227,7 @@ IntPtr pavi
                         instanceAudio.File, // AVI file 
                         out soundStreamPtr, // stream (our new variable)
                         streamtypeAUDIO, // Get Audio stream out of the AVI file (there also video streams and other ones)
-                        0); // ourstance stream 0 (first audio stream, if we take #1 then we would get the next audio stream of this file)
+                        0); // instance stream 0 (first audio stream, if we take #1 then we would get the next audio stream of this file)
                     if(!aviError(res, "AVIFileGetStream",""))
                     {
                         int cbfmt = Marshal.SizeOf(fmt);
@@ -1265,9 +1255,9 @@ IntPtr pavi
                                         // bytes per chunk; the last chunk holds only the bytes
                                         // left up to lastSample.
                                         int bytes = fmt.nAvgBytesPerSec;
-                                        int sampleSkiped = 0;
+                                        int samplesSkipped = 0;
                                         int samples = 1;
-                                        // i counts bytes and sampleSkiped counts samples. The loop
+                                        // i counts bytes and samplesSkipped counts samples. The loop
                                         // ends once lastSample bytes are read or a read returns no
                                         // bytes, so a stream that yields less than its reported
                                         // length cannot keep the loop running.
@@ -1281,44 +1271,44 @@ IntPtr pavi
                                             // copiedSamples a sample count. Passing -1 as lSamples
                                             // leaves the sample count to the stream, bounded by
                                             // the toCopy bytes of the buffer.
-                                            res = AVIStreamRead(soundStreamPtr, sampleSkiped, -1, buffer, toCopy, out samples, out copiedSamples);
+                                            res = AVIStreamRead(soundStreamPtr, samplesSkipped, -1, buffer, toCopy, out samples, out copiedSamples);
                                             if(!aviError(res, "AVIStreamRead", ""))
                                             {
                                                 // The chunk is written at the same sample position
                                                 // it was read from, with samples as the byte size of
                                                 // the data just read.
-                                                res = AVIStreamWrite(p, sampleSkiped, copiedSamples, buffer, samples, 0, 0, 0);
+                                                res = AVIStreamWrite(p, samplesSkipped, copiedSamples, buffer, samples, 0, 0, 0);
                                             }
                                             else
-                                                succeded = false;
+                                                succeeded = false;
                                             // Zeroing buffer after freeing it keeps the cleanup
                                             // below from freeing it a second time.
                                             Marshal.FreeHGlobal(buffer);
                                             buffer = IntPtr.Zero;
-                                            sampleSkiped = sampleSkiped + copiedSamples;
+                                            samplesSkipped = samplesSkipped + copiedSamples;
                                             i = i + samples;
                                         }
                                     }
                                     else
-                                        succeded = false;
+                                        succeeded = false;
                                 }
                                 else
-                                    succeded = false;
+                                    succeeded = false;
                             }
                             else
-                                succeded = false;
+                                succeeded = false;
                         }
                         else
-                            succeded = false;
+                            succeeded = false;
                     }
                     else
-                        succeded = false;
+                        succeeded = false;
                 }
                 else
-                    succeded = false;
+                    succeeded = false;
             }
             else
-                succeded = false;
+                succeeded = false;
 
             // Cleanup runs on every path. Streams are released before the files that own them, and
             // AVIFileExit comes last to balance the AVIFileInit at the top.
@@ -1337,7 +1327,7 @@ IntPtr pavi
 
             AVIFileExit();	// Close engine
 
-            return succeded;
+            return succeeded;
         }
     }
 
