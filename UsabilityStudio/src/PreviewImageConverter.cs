@@ -35,18 +35,16 @@ namespace UsabilityStudio
             // A missing file, including a missing placeholder, yields null and so no image.
             if (!File.Exists(CurrentPath))
                 return null;
-            BitmapImage
-                Bitmap_img;
-            Bitmap_img = new BitmapImage();
-            Bitmap_img.BeginInit();
-            Bitmap_img.UriSource = new Uri(CurrentPath, UriKind.RelativeOrAbsolute);
+            BitmapImage bitmapImage = new BitmapImage();
+            bitmapImage.BeginInit();
+            bitmapImage.UriSource = new Uri(CurrentPath, UriKind.RelativeOrAbsolute);
             // OnLoad reads the whole file during EndInit so the file is not kept locked
             // afterwards.
-            Bitmap_img.CacheOption = BitmapCacheOption.OnLoad;
+            bitmapImage.CacheOption = BitmapCacheOption.OnLoad;
             // Skipping the image cache makes a changed file at the same path load fresh.
-            Bitmap_img.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
-            Bitmap_img.EndInit();
-            return Bitmap_img;
+            bitmapImage.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
+            bitmapImage.EndInit();
+            return bitmapImage;
         }
 
         /// <summary>

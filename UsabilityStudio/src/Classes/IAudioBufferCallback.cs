@@ -9,6 +9,6 @@ namespace UsabilityStudio.Classes
     /// </summary>
     public interface IAudioBufferCallback
     {
-        int BufferCB(string source, double smapleTiomeLine, IntPtr bufferPtr, int bufferLength, ProgressBar progressBar);
+        int BufferCB(string source, double sampleTimeLine, IntPtr bufferPtr, int bufferLength, ProgressBar progressBar);
     }
 }

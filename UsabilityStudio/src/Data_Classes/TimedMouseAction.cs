@@ -15,7 +15,7 @@ namespace UsabilityStudio.Data_Classes
         {
 
         }
-        public TimedMouseAction(int _posX, int _posY, int _s ,  MouseAction _action)
+        public TimedMouseAction(int _posX, int _posY, int _step ,  MouseAction _action)
         {
             // Environment.TickCount is milliseconds since startup and wraps after about 24.9 days,
             // so timestamps only order correctly within one run.
@@ -23,7 +23,7 @@ namespace UsabilityStudio.Data_Classes
             x = _posX;
             y = _posY;
             Action = _action;
-            Step = _s;
+            Step = _step;
         }
         /// <summary>
         /// Positions and step are ignored; only time and action type are compared.
@@ -36,9 +36,9 @@ namespace UsabilityStudio.Data_Classes
         /// Only true if this action was stamped in the same tick as the call, so it matches only
         /// very fresh actions.
         /// </summary>
-        public bool compare(MouseAction _a)
+        public bool compare(MouseAction _action)
         {
-            return (Timestamp == Environment.TickCount && Action == _a);
+            return (Timestamp == Environment.TickCount && Action == _action);
         }
         public void CopyFrom(TimedMouseAction mouse)
         {

@@ -25,12 +25,12 @@ namespace UsabilityStudio.ServiceClasses
                         Version latestVersion = new Version(response.version);
                         if (latestVersion > AssemblyName.GetAssemblyName(Assembly.GetExecutingAssembly().Location).Version)
                         {
-                            string executeablePath = Path.Combine(AppPaths.CommonDataPath, UsabilityStudio.Properties.Resources.AppCodeName.Replace(":", "-") + "_" + response.version + ".exe");
+                            string installerPath = Path.Combine(AppPaths.CommonDataPath, UsabilityStudio.Properties.Resources.AppCodeName.Replace(":", "-") + "_" + response.version + ".exe");
                             AppFolders.folderCleanup(AppPaths.CommonDataPath);
-                            if (File.Exists(executeablePath))
+                            if (File.Exists(installerPath))
                             {
                                 UpdateState.DownloadedUpdate.isUpdateAvailable = true;
-                                UpdateState.DownloadedUpdate.updateExePath = executeablePath;
+                                UpdateState.DownloadedUpdate.updateExePath = installerPath;
                                 UpdateState.DownloadedUpdate.updateVersion = latestVersion.ToString();
                             }
                             else
@@ -52,12 +52,12 @@ namespace UsabilityStudio.ServiceClasses
                                             {
                                                 string fileName = z.FileName;
                                                 z.Extract(AppPaths.CommonDataPath, ExtractExistingFileAction.OverwriteSilently);
-                                                AppFolders.renameAndMove(Path.Combine(AppPaths.CommonDataPath, fileName), executeablePath);
+                                                AppFolders.renameAndMove(Path.Combine(AppPaths.CommonDataPath, fileName), installerPath);
                                             }
                                         }
                                         AppFolders.DeleteFile(updatePath);
                                         UpdateState.DownloadedUpdate.isUpdateAvailable = true;
-                                        UpdateState.DownloadedUpdate.updateExePath = executeablePath;
+                                        UpdateState.DownloadedUpdate.updateExePath = installerPath;
                                         UpdateState.DownloadedUpdate.updateVersion = latestVersion.ToString();
                                     }
                                     catch { }

@@ -107,8 +107,7 @@ namespace UsabilityStudio.Controls.Parts
         /// </summary>
         private void buttonClose_Click(object sender, RoutedEventArgs e)
         {
-            var e2 = new EventArgs();
-            WindowClosing(Window, e2);
+            WindowClosing(Window, new EventArgs());
         }
     }
 }
