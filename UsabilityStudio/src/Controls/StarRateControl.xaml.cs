@@ -16,11 +16,11 @@ namespace UsabilityStudio.Controls
 
         public double Rate
         {
-            get { return (double)GetValue(rateProperty); }
-            set { SetValue(rateProperty, value); }
+            get { return (double)GetValue(RateProperty); }
+            set { SetValue(RateProperty, value); }
         }
 
-        public static readonly DependencyProperty rateProperty =
+        public static readonly DependencyProperty RateProperty =
             DependencyProperty.Register(
                 "Rate",
                 typeof(double),
