@@ -8,9 +8,9 @@ namespace TaskController.Data_Classes
 {
     public class UserPreferences
     {
-        private string _L(string _l)
+        private string _L(string text)
         {
-            return _l;
+            return text;
         }
 
         public double expandWindowFontSize { get; set; }

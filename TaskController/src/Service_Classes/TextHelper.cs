@@ -5,9 +5,9 @@ namespace TaskController.Service_Classes
         /// <summary>
         /// Returns its argument unchanged and is private to this class.
         /// </summary>
-        private static string _L(string _l)
+        private static string _L(string text)
         {
-            return _l;
+            return text;
         }
     }
 }

@@ -20,9 +20,9 @@ namespace UsabilityStudio.Data_Classes
             description = "";
             directory = "";
         }
-        static string _L(string _l)
+        static string _L(string text)
         {
-            return _l;
+            return text;
         }
         /// <summary>
         /// The directory is a fresh GUID string, so two workspaces with the same name still get
